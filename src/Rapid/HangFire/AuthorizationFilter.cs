@@ -1,0 +1,13 @@
+using Hangfire.Annotations;
+using Hangfire.Dashboard;
+
+namespace Rapid.HangFire
+{
+	public class AuthorizationFilter : IDashboardAuthorizationFilter
+	{
+		public bool Authorize([NotNull] DashboardContext context)
+		{
+			return true;
+		}
+	}
+}
