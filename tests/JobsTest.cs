@@ -1,9 +1,11 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 
 using Hangfire;
 
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -19,6 +21,13 @@ namespace Rapid.HangFire.Tests
 
 		string State(string id) => factory.Services.GetRequiredService<JobStorage>().GetConnection().GetStateData(id)?.Name;
 
+		Task<HttpContext> Send(string ip, string path, string method = "GET") => factory.Server.SendAsync(c =>
+		{
+			c.Connection.RemoteIpAddress = IPAddress.Parse(ip);
+			c.Request.Method = method;
+			c.Request.Path = path;
+		});
+
 		[Fact]
 		public async Task EnqueuedJobIsPerformed()
 		{
@@ -29,13 +38,13 @@ namespace Rapid.HangFire.Tests
 		}
 
 		[Fact]
-		public async Task DashboardIsOpenAndNotReadOnly()
+		public async Task DashboardIsLocalAndNotReadOnly()
 		{
-			var client = factory.CreateClient();
-			Assert.Contains("后台任务", await client.GetStringAsync("/jobs"));
-			Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("/hangfire")).StatusCode);
+			Assert.Equal(401, (await Send("10.77.0.2", "/jobs")).Response.StatusCode);
+			Assert.Contains("后台任务", await new StreamReader((await Send("127.0.0.1", "/jobs")).Response.Body).ReadToEndAsync());
+			Assert.Equal(HttpStatusCode.Unauthorized, (await factory.CreateClient().GetAsync("/hangfire")).StatusCode);
 			var id = factory.Services.GetRequiredService<IBackgroundJobClient>().Schedule(() => Console.WriteLine("job"), TimeSpan.FromDays(1));
-			await client.PostAsync("/jobs/jobs/actions/delete/" + id, null);
+			await Send("127.0.0.1", "/jobs/jobs/actions/delete/" + id, "POST");
 			Assert.Equal("Deleted", State(id));
 		}
 	}

@@ -7,7 +7,7 @@ namespace Rapid.HangFire
 	{
 		public bool Authorize([NotNull] DashboardContext context)
 		{
-			return true;
+			return new LocalRequestsOnlyAuthorizationFilter().Authorize(context);
 		}
 	}
 }
